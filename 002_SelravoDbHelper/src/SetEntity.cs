@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
-using Selravo.SqlDataStructure;
 
 namespace Selravo.DbHelper
 {
