@@ -105,22 +105,21 @@ namespace Selravo.DbHelper
         public virtual StringBuilder SqlAutoCreateQueryPaging(T mEntity, out List<DbParameter> returnListPara)
         {
             StringBuilder sbSqlQueryFDAL = new StringBuilder();
-            // Only the first call builds the count-record SQL; later calls reuse the cached
-            // builder and its parameter list until SqlAutoCreateQueryCountRecord runs again.
+            // The count-record SQL left by SqlAutoCreateQueryCountRecord is reused, with its
+            // parameter list, by the one page call that follows it; otherwise it is built for this
+            // entity.
             if (sbSqlQuery == null || sbSqlQuery.Length == 0)
             {
                 sbSqlQuery = SqlAutoCreateQueryCountRecord(mEntity, out returnListPara);
             }
             else
             {
-                // This is the same list object as outParameter, so the row-number parameters added
-                // below are appended to it again on each reuse.
                 returnListPara = outParameter;
             }
-            // The cached count SQL is edited in place by Replace, so after the first call
-            // sbSqlQuery holds the row query, not the count query; later calls reuse that text and
-            // the parameters from the first call.
+            // The count SQL becomes the row query here and is used up, so the next page call
+            // builds its own SQL and parameters.
             sbSqlQueryFDAL.Append(sbSqlQuery.Replace("select count(*) from", "select * from"));
+            sbSqlQuery = null;
             // The range is inclusive at both ends: StartRowNumber 11 and EndRowNumber 20 return
             // ten rows.
             sbSqlQueryFDAL.Append(" where RowNumber between ").Append(dbHelper.ParamPrefix).Append("sRowNumber and ").Append(dbHelper.ParamPrefix).Append("eRowNumber");
