@@ -485,10 +485,17 @@ namespace Selravo.DbHelper
                     int varValueCount;
                     List<DbParameter> varListPara = ListPara(tPropertyName, tPropertyValue, out varValueCount);
                     // With flag true, empty collections and blank values are left unchanged in the
-                    // table. With flag false, they are written as well; an empty collection then
-                    // sets its column with a parameter that is never created.
+                    // table. With flag false, they are written as well; an empty collection is
+                    // written as NULL.
                     if (flag == true && varValueCount == 0)
                         continue;
+                    if (varValueCount == 0)
+                    {
+                        DbParameter tPara = dbHelper.DbProvider.CreateParameter();
+                        tPara.ParameterName = tPropertyName;
+                        tPara.Value = DBNull.Value;
+                        varListPara.Add(tPara);
+                    }
 
                     tListPara.AddRange(varListPara);
                     tSql.Append(UpdateSetSql(tPropertyName));
