@@ -661,6 +661,11 @@ namespace Selravo.DbHelper
                     //创建DbCommand对象
                     using (DbCommand sqlCmmd = sqlConn.CreateCommand())
                     {
+                        sqlCmmd.CommandTimeout = commandTimeout;
+                        if (paramPrefix == ":")
+                        {
+                            ((OracleCommand)sqlCmmd).BindByName = true;
+                        }
                         //创建事务对象
                         using (tran = sqlConn.BeginTransaction())
                         {

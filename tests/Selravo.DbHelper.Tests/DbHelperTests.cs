@@ -91,6 +91,10 @@ namespace Selravo.DbHelper.Tests
             Assert.Equal(3, db.QueryNon(sql, withinLimit, 3));
             Assert.Equal(2L, db.QueryOneValue("select count(*) from Person where Salary = 1"));
             Assert.Null(db.QueryOneRow("select * from Person where Id = 3"));
+
+            // The helper's command timeout holds in a batch too: one second stops a four-second update.
+            var oneSecond = new DbHelper(Db.Settings, 1);
+            Assert.Throws<Exception>(() => oneSecond.QueryNon(new List<string> { "update Person set Salary = 2 where sleep(1) = 0" }, null));
         }
 
         [Fact]
