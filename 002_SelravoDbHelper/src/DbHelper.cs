@@ -688,6 +688,7 @@ namespace Selravo.DbHelper
                                 }
                                 nRowCount += sqlCmmd.ExecuteNonQuery();
                             }
+                            sqlCmmd.Parameters.Clear();
                             //自定义回滚语句
                             if (rollback != 0)
                             {
