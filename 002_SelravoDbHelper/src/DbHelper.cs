@@ -709,10 +709,11 @@ namespace Selravo.DbHelper
                                     }
                                     catch (Exception ex1)
                                     {
-                                        // After a failed commit the count is still returned, so a
-                                        // non-zero result does not prove the commit succeeded.
+                                        // A failed commit is logged and returns 0, as any other
+                                        // failure of the batch does.
                                         tran.Rollback();
                                         TransactionErrorLog(listSql, listParas, ex1);
+                                        nRowCount = 0;
                                     }
                                 }
                             }
@@ -727,6 +728,7 @@ namespace Selravo.DbHelper
                                 {
                                     tran.Rollback();
                                     TransactionErrorLog(listSql, listParas, ex2);
+                                    nRowCount = 0;
                                 }
                             }
                             //返回命令执行的结果
