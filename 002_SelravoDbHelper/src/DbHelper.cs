@@ -850,7 +850,7 @@ namespace Selravo.DbHelper
             {
                 // A new file is written per statement, named with the table name, date and hour,
                 // and a GUID, under logSqlPath. The path must end with a separator.
-                File.AppendAllText(logSqlPath + ls_tabName + DateTime.Today.ToString("yyyyMMddHH") + Guid.NewGuid().ToString("N") + ".sql", logInfo);
+                File.AppendAllText(logSqlPath + ls_tabName + DateTime.Now.ToString("yyyyMMddHH") + Guid.NewGuid().ToString("N") + ".sql", logInfo);
             }
         }
         /// <summary>
