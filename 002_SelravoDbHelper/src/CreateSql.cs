@@ -208,9 +208,9 @@ namespace Selravo.DbHelper
         {
             List<DbParameter> listPara = new List<DbParameter>();
             StringBuilder rSql = new StringBuilder();
-            // Any property whose type's full name contains "MODEL" (case-sensitive) is treated as
-            // a nested entity and never becomes a condition.
-            if (propertyType.FullName.Contains("MODEL"))
+            // Any property whose type's full name contains "MODEL" in any case is treated as a
+            // nested entity and never becomes a condition.
+            if (propertyType.FullName.ToUpper().Contains("MODEL"))
             {
                 returnListPara = null;
                 return null;
@@ -384,7 +384,7 @@ namespace Selravo.DbHelper
             for (int i = 0; i < pros.Length; i++)
             {
                 // Nested-model properties never become insert columns.
-                if (pros[i].PropertyType.FullName.Contains("MODEL"))
+                if (pros[i].PropertyType.FullName.ToUpper().Contains("MODEL"))
                 {
                     continue;
                 }
@@ -472,7 +472,7 @@ namespace Selravo.DbHelper
             tSql.Append("update ").Append(tabName).Append(" set ");
             for (int i = 0; i < pros.Length; i++)
             {
-                if (pros[i].PropertyType.FullName.Contains("MODEL"))
+                if (pros[i].PropertyType.FullName.ToUpper().Contains("MODEL"))
                 {
                     continue;
                 }
@@ -567,7 +567,7 @@ namespace Selravo.DbHelper
             List<DbParameter> tListPara = new List<DbParameter>();
             for (int i = 0; i < pros.Length; i++)
             {
-                if (pros[i].PropertyType.FullName.Contains("MODEL"))
+                if (pros[i].PropertyType.FullName.ToUpper().Contains("MODEL"))
                 {
                     continue;
                 }

@@ -20,6 +20,8 @@ namespace Selravo.DbHelper.Tests
         public decimal? Salary { get; set; }
         public List<string> Dept { get; set; } = new List<string>();
         public List<DateTime> Born { get; set; } = new List<DateTime>();
+        // A nested model, as its type's namespace Selravo.Model says: no column of the table.
+        public PagingModel Paging { get; set; } = new PagingModel();
     }
 
     public class PersonDal : ACallProcDAL<Person>
