@@ -36,6 +36,7 @@ namespace Selravo.DbHelper
         }
         StringBuilder sbSqlQuery = null;
         List<DbParameter> outParameter = null;
+        T countEntity = null;
         protected SetEntity<T> refSetEntity;
         /// <summary>
         /// All helpers share the one DbHelper built from these settings, so they all use the same
@@ -106,9 +107,9 @@ namespace Selravo.DbHelper
         {
             StringBuilder sbSqlQueryFDAL = new StringBuilder();
             // The count-record SQL left by SqlAutoCreateQueryCountRecord is reused, with its
-            // parameter list, by the one page call that follows it; otherwise it is built for this
-            // entity.
-            if (sbSqlQuery == null || sbSqlQuery.Length == 0)
+            // parameter list, by the one page call that follows it for the same entity; otherwise
+            // it is built for this entity.
+            if (sbSqlQuery == null || sbSqlQuery.Length == 0 || !ReferenceEquals(countEntity, mEntity))
             {
                 sbSqlQuery = SqlAutoCreateQueryCountRecord(mEntity, out returnListPara);
             }
@@ -144,6 +145,7 @@ namespace Selravo.DbHelper
             // This stores both the SQL and its parameter list in fields, so
             // SqlAutoCreateQueryPaging can pick them up on a later call.
             sbSqlQuery = RefModel.CreateSqlQueryCountRecord(mEntity, mPaging, out outParameter);
+            countEntity = mEntity;
             returnListPara = outParameter;
             return sbSqlQuery;
         }

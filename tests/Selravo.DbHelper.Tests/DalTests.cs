@@ -88,6 +88,10 @@ namespace Selravo.DbHelper.Tests
 
             paging = new PagingModel { OrderByFieldName = "Name", StartRowNumber = 2, EndRowNumber = 3 };
             Assert.Equal(new int?[] { 5 }, Ids(dal.ExecuteQueryMore(new Person { Dept = { "Sales" } }, paging)));
+
+            // A count's SQL serves no page of another entity.
+            Assert.Equal(2L, dal.ExecuteQuerySingleValue(new Person { Dept = { "Sales" } }, paging, dal.SqlAutoCreateQueryCountRecord));
+            Assert.Equal(new int?[] { 3 }, Ids(dal.ExecuteQueryMore(new Person { Dept = { "Dev" } }, paging)));
         }
 
         [Fact]
