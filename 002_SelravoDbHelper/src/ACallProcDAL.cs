@@ -26,6 +26,7 @@ namespace Selravo.DbHelper
         /// <returns></returns>
         public virtual IEnumerable<T> ExecuteQueryMoreProc(T mEntity, Selravo.Model.PagingModel paging)
         {
+            this.MPaging = paging;
             // The paging parameters go first, then the entity's parameters are appended.
             List<DbParameter> listPara = new PagingDbParameter(paging, this.DbHelper).ListParams;
             listPara.AddRange(RefModel.CreateDbParameter(mEntity, true));
