@@ -66,11 +66,9 @@ namespace Selravo.DbHelper
         /// <returns></returns>
         protected virtual StringBuilder SelectSql(T mEntity, JoinSqlDelegate<T> joinSql, out List<DbParameter> returnListPara)
         {
-            // The delegate is wrapped and called with the entity, and the builder fills
-            // returnListPara with the parameters its SQL uses.
-            JoinSqlDelegate<T> delegateSql = new JoinSqlDelegate<T>(joinSql);
-            StringBuilder sbSqlQueryFDAL = delegateSql(mEntity, out returnListPara);
-            return sbSqlQueryFDAL;
+            // The delegate is called with the entity, and the builder fills returnListPara with
+            // the parameters its SQL uses.
+            return joinSql(mEntity, out returnListPara);
         }
         /// <summary>
         /// 生成统计记录数SQL语句
@@ -83,8 +81,7 @@ namespace Selravo.DbHelper
             // The count query is the plain select with TabName + ".*" swapped for count(*); if the
             // generated select does not contain that exact text, no swap happens and rows are
             // returned instead of a count.
-            StringBuilder sbSqlQuery = RefModel.CreateSqlQuery(mEntity, out returnListPara).Replace(RefModel.TabName + ".*", "count(*)");
-            return sbSqlQuery;
+            return RefModel.CreateSqlQuery(mEntity, out returnListPara).Replace(RefModel.TabName + ".*", "count(*)");
         }
         /// <summary>
         /// 生成查询语句SQL语言
@@ -94,8 +91,7 @@ namespace Selravo.DbHelper
         /// <returns></returns>
         public virtual StringBuilder SqlAutoCreateQuery(T mEntity, out List<DbParameter> returnListPara)
         {
-            StringBuilder sbSqlQuery = RefModel.CreateSqlQuery(mEntity, out returnListPara);
-            return sbSqlQuery;
+            return RefModel.CreateSqlQuery(mEntity, out returnListPara);
         }
         /// <summary>
         /// 生成查询分页语句SQL语言
@@ -157,8 +153,7 @@ namespace Selravo.DbHelper
         /// <returns></returns>
         public virtual StringBuilder SqlInsertInto(T mEntity, out List<DbParameter> returnListPara)
         {
-            StringBuilder sbSqlQuery = RefModel.CreateSqlInsertInto(mEntity, out returnListPara);
-            return sbSqlQuery;
+            return RefModel.CreateSqlInsertInto(mEntity, out returnListPara);
         }
         /// <summary>
         /// 生成删除语句SQL语言

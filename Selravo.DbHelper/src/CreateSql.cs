@@ -317,13 +317,12 @@ namespace Selravo.DbHelper
             StringBuilder rSql = new StringBuilder();
             List<DbParameter> listPara = new List<DbParameter>();
 
-            ICollection<T> propertyValues = (ICollection<T>)propertyValue;
             // The numbering counts only the non-null items that are kept, so suffixes run 1, 2, 3
             // with no gaps. For example, [5, null, 7] on Id gives " and (User.Id = @Id1 or User.Id
             // = @Id2)" with values 5 and 7.
             int numberKey = 1;
             bool isNext = true;
-            foreach (T t in propertyValues)
+            foreach (T t in propertyValue)
             {
                 // Null items are dropped. A collection holding only nulls, or nothing at all,
                 // produces an empty fragment and no parameters.
@@ -724,12 +723,11 @@ namespace Selravo.DbHelper
         /// <returns></returns>
         private List<DbParameter> ListPara<T>(string propertyName, ICollection<T> propertyValue)
         {
-            ICollection<T> valueList = (ICollection<T>)propertyValue;
             List<DbParameter> parameterList = new List<DbParameter>();
             bool flag = false;
             // The loop stops after the first element, so at most one parameter is produced. It is
             // named after the property, without a suffix, and an empty collection gives none.
-            foreach (T value in valueList)
+            foreach (T value in propertyValue)
             {
                 if (flag == true)
                     break;
@@ -762,7 +760,7 @@ namespace Selravo.DbHelper
                 // from one with a single element.
                 valueCount = valueList.Count();
 
-                return ListPara(propertyName, (ICollection<DateTime>)valueList);
+                return ListPara(propertyName, valueList);
             }
             else if (propertyValue is List<int?>)
             {
@@ -770,7 +768,7 @@ namespace Selravo.DbHelper
 
                 valueCount = valueList.Count();
 
-                return ListPara(propertyName, (ICollection<int?>)valueList);
+                return ListPara(propertyName, valueList);
             }
             else if (propertyValue is List<double?>)
             {
@@ -778,7 +776,7 @@ namespace Selravo.DbHelper
 
                 valueCount = valueList.Count();
 
-                return ListPara(propertyName, (ICollection<double?>)valueList);
+                return ListPara(propertyName, valueList);
             }
             else if (propertyValue is List<decimal?>)
             {
@@ -786,7 +784,7 @@ namespace Selravo.DbHelper
 
                 valueCount = valueList.Count();
 
-                return ListPara(propertyName, (ICollection<decimal?>)valueList);
+                return ListPara(propertyName, valueList);
             }
             else if (propertyValue is HashSet<int?>)
             {
@@ -794,7 +792,7 @@ namespace Selravo.DbHelper
 
                 valueCount = valueList.Count();
 
-                return ListPara(propertyName, (ICollection<int?>)valueList);
+                return ListPara(propertyName, valueList);
             }
             else if (propertyValue is HashSet<double?>)
             {
@@ -802,7 +800,7 @@ namespace Selravo.DbHelper
 
                 valueCount = valueList.Count();
 
-                return ListPara(propertyName, (ICollection<double?>)valueList);
+                return ListPara(propertyName, valueList);
             }
             else if (propertyValue is List<string>)
             {
@@ -810,7 +808,7 @@ namespace Selravo.DbHelper
 
                 valueCount = valueList.Count();
 
-                return ListPara(propertyName, (ICollection<string>)valueList);
+                return ListPara(propertyName, valueList);
             }
             else if (propertyValue is HashSet<string>)
             {
@@ -818,7 +816,7 @@ namespace Selravo.DbHelper
 
                 valueCount = valueList.Count();
 
-                return ListPara(propertyName, (ICollection<string>)valueList);
+                return ListPara(propertyName, valueList);
             }
             else
             {

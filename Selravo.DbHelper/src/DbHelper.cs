@@ -418,7 +418,7 @@ namespace Selravo.DbHelper
                         sqlCmmd.Parameters.Clear();
                         // The whole result set is loaded and every row after the first is
                         // discarded, so the query should limit itself to one row.
-                        if ((dt.Rows.Count > 0))
+                        if (dt.Rows.Count > 0)
                         {
                             return dt.Rows[0];
                         }
