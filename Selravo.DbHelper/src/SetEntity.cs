@@ -22,17 +22,17 @@ namespace Selravo.DbHelper
         public IEnumerable<T> DataSetEntity(T mEntity, DataTable dataTable, CreateSql refModel)
         {
             // 查询结果
-            List<T> enetityList = new List<T>();
+            List<T> entityList = new List<T>();
             // mEntity is not read by either overload; each row becomes a new T filled by
             // refModel.DataRow2Entity.
-            T enetity = null;
+            T entity = null;
             for (int nT = 0; nT < dataTable.Rows.Count; nT++)
             {
-                enetity = new T();
-                refModel.DataRow2Entity(dataTable.Rows[nT], enetity);
-                enetityList.Add(enetity);
+                entity = new T();
+                refModel.DataRow2Entity(dataTable.Rows[nT], entity);
+                entityList.Add(entity);
             }
-            return enetityList;
+            return entityList;
         }
         /// <summary>
         ///  将数据实体赋给查询实体
@@ -43,17 +43,17 @@ namespace Selravo.DbHelper
         public IEnumerable<T> DataSetEntity(T mEntity, DataRow dataRow, CreateSql refModel)
         {
             // 查询结果
-            List<T> enetityList = new List<T>();
-            T enetity = null;
+            List<T> entityList = new List<T>();
+            T entity = null;
             // A null row, as QueryOneRow returns for no rows or an error, gives an empty list and
             // never null.
             if (dataRow != null)
             {
-                enetity = new T();
-                refModel.DataRow2Entity(dataRow, enetity);
-                enetityList.Add(enetity);
+                entity = new T();
+                refModel.DataRow2Entity(dataRow, entity);
+                entityList.Add(entity);
             }
-            return enetityList;
+            return entityList;
         }
         #endregion
     }
